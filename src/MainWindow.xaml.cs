@@ -252,6 +252,7 @@ namespace ES601_HEMS_Unzip
             catch (UnauthorizedAccessException) { }
             catch (InvalidDataException) { }
             catch (ArgumentException) { }
+            catch (IOException) { }
 
             return false;
         }
