@@ -51,7 +51,7 @@ namespace ES601_HEMS_Unzip
         {
             // Before any path is chosen the label holds "C:\", giving C:\ as the initial folder
             // and an empty file name.
-            string file = locateFilePath(lb_SourceFileLocation.Content.ToString(), "Zip Files (*.zip)|*.zip");
+            string file = locateFilePath(sourceZipFile ?? lb_SourceFileLocation.Content.ToString(), "Zip Files (*.zip)|*.zip");
             if (file != null)
             {
                 displayUnderscoreOnLabelControl(lb_SourceFileLocation, file);
