@@ -170,14 +170,17 @@ namespace ES601_HEMS_Unzip
             return null;
         }
         /// <summary>
-        /// Delete all Zip file inside the specified directory
+        /// Delete all Zip file inside the specified directory, except the source zip file
         /// </summary>
         /// <param name="directory"></param>
         private void deleteAllZipFiles(string directory)
         {
             // Only the top level is searched; subfolders are left alone.
             string[] files = Directory.GetFiles(directory, "*.zip");
-            Array.ForEach(files, path => File.Delete(path));
+            Array.ForEach(files, path => {
+                if (!string.Equals(Path.GetFullPath(path), Path.GetFullPath(sourceZipFile), StringComparison.OrdinalIgnoreCase))
+                    File.Delete(path);
+            });
         }
 
         /// <summary>
