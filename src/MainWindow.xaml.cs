@@ -177,8 +177,9 @@ namespace ES601_HEMS_Unzip
         {
             // Only the top level is searched; subfolders are left alone.
             string[] files = Directory.GetFiles(directory, "*.zip");
+            string sourceFullPath = Path.GetFullPath(sourceZipFile);
             Array.ForEach(files, path => {
-                if (!string.Equals(Path.GetFullPath(path), Path.GetFullPath(sourceZipFile), StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(Path.GetFullPath(path), sourceFullPath, StringComparison.OrdinalIgnoreCase))
                     File.Delete(path);
             });
         }
